@@ -284,8 +284,7 @@ namespace ServiceHelp
 		{
 			string rStr;
 			// Quotes become spaces and the value is trimmed. A single trailing backslash is then
-			// removed, so "\"C:\\cp\\\"" becomes "C:\\cp". Without a trailing backslash, the
-			// untrimmed value is returned.
+			// removed, so "\"C:\\cp\\\"" becomes "C:\\cp".
 			if(arg.IndexOf('"') != -1)
 				rStr = arg.Replace('"',' ');
 			else
@@ -293,6 +292,8 @@ namespace ServiceHelp
 			string dStr = rStr.Trim();
 			if(dStr.LastIndexOf("\\") == (dStr.Length - 1))
 				rStr = dStr.Remove((dStr.Length-1),1);
+			else
+				rStr = dStr;
 			return rStr;
 		}
 
