@@ -150,7 +150,7 @@ namespace ServiceHelp
 			String ulTag = "<ul>";
 			String liTag = "<li style=\"x-condition:";
 			String attr = XCond+";\"\n\t\t";
-			String attr2 = "class=kadov-p-CBulletShort2><p class=BulletShort2";
+			String attr2 = "class=kadov-p-CBulletShort2><p class=BulletShort2 ";
 			String attr3 = "style=\"x-condition:";
 			String styleSheet = XCond+";\"><a href=\"";
 			String attr4 = "\" target=\"_blank\">";
