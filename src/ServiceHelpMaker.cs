@@ -162,11 +162,7 @@ namespace ServiceHelp
 			// again leaves a single copy.
 			int tempIndex = textInFile.IndexOf(fullString, EndStr + 1);
 			if(tempIndex != -1)
-			{
-				String temp = deleteLinkInString(bu, servName, servVers);
-				
-				bu =new StringBuilder(temp);
-			}
+				bu.Remove(tempIndex, fullString.Length);
 			bu.Insert(EndStr + 1, fullString);
 			textInFile = bu.ToString();
 			return textInFile;

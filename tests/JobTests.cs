@@ -42,6 +42,20 @@ namespace ServiceHelp.Tests
 		}
 
 		[Fact]
+		public void createAgainOnAPageWithTwoAnchorsKeepsEachBlockUnderItsAnchor()
+		{
+			using HelpFolder cp = new HelpFolder();
+			cp.service("ispadmin", "<SubPage Id='P0' Url='a.htm'/>" + SubPage);
+			cp.index("ispadmin", "<Page Id='P0' Url='one.htm#x'/>" + Page);
+			cp.page("ispadmin", "one.htm", "<a name=\"SubPageIdd P0\"></a>\n" + Anchor);
+			string once = "<a name=\"SubPageIdd P0\"></a>" + block("a.htm") + "\n" + Anchor + block("mail.htm");
+			cp.run("Mail", "1.0", "{cp}", "NewMail", "C");
+			Assert.Equal(once, cp.read("ispadmin", "one.htm"));
+			Assert.Equal((0, ""), cp.run("Mail", "1.0", "{cp}", "NewMail", "C"));
+			Assert.Equal(once, cp.read("ispadmin", "one.htm"));
+		}
+
+		[Fact]
 		public void deleteRemovesTheBlockFromEveryPage()
 		{
 			using HelpFolder cp = mailOnIspAndResadmin();
