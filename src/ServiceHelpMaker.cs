@@ -107,16 +107,16 @@ namespace ServiceHelp
 			i=0;
 			while (pagelist2.MoveNext())
 			{
-				string pageUrl = pagelist2.Key as string;
+				string pageId = pagelist2.Key as string;
 				string url = pagelist2.Value as string;
 				StreamReader sr = new StreamReader(dpath+"../../../../"+url);
 				string text = sr.ReadToEnd();
 				sr.Close();
 				StringBuilder sb = new StringBuilder(text);
-				string linkInPage = (string)pages[pageUrl];
+				string linkInPage = (string)pages[pageId];
 				string finalString = "";
 				if(IsCreate)
-					finalString = instertLinkInString(sb,linkInPage,pageUrl, XCond);
+					finalString = insertLinkInString(sb,linkInPage,pageId, XCond);
 				else
 					finalString = deleteLinkInString(sb, servName, servVers);
 				StreamWriter sw = new StreamWriter(dpath+"../../../../"+url,false);
@@ -125,13 +125,13 @@ namespace ServiceHelp
 			}
 		}
 
-		private static string instertLinkInString(StringBuilder bu, string link, string SubPageId, string XCond)
+		private static string insertLinkInString(StringBuilder bu, string link, string SubPageId, string XCond)
 		{
 			String textInFile = bu.ToString();
-			bool IsSubPageIdddFound = true;
+			bool IsPageIdNotFound = true;
 			int StartStr = 0;
 			int EndStr = 0;
-			while (IsSubPageIdddFound)
+			while (IsPageIdNotFound)
 			{
 				int Subpageidd = textInFile.IndexOf("SubPageIdd",StartStr);
 				if (Subpageidd == -1)
@@ -143,7 +143,7 @@ namespace ServiceHelp
 				// the same id is not matched by mistake.
 				int linkidd = textInFile.IndexOf(SubPageId, Subpageidd, EndStr - Subpageidd);
 				if (linkidd != -1)
-					IsSubPageIdddFound = false;
+					IsPageIdNotFound = false;
 				else
 					StartStr = EndStr;
 			}
@@ -152,12 +152,12 @@ namespace ServiceHelp
 			String attr = XCond+";\"\n\t\t";
 			String attr2 = "class=kadov-p-CBulletShort2><p class=BulletShort2 ";
 			String attr3 = "style=\"x-condition:";
-			String styleSheet = XCond+";\"><a href=\"";
+			String pCondition = XCond+";\"><a href=\"";
 			String attr4 = "\" target=\"_blank\">";
 			String servName1 = servName + " " + servVers;
 			String str = " </a></p></li>";
 			String endUlTag = "</ul>";
-			String fullString = "\n"+ ulTag+"\n" + liTag + attr+attr2+attr3+styleSheet+link+attr4+servName1+str + "\n"+endUlTag;
+			String fullString = "\n"+ ulTag+"\n" + liTag + attr+attr2+attr3+pCondition+link+attr4+servName1+str + "\n"+endUlTag;
 			// If the identical block is already present, it is removed first so running create
 			// again leaves a single copy.
 			int tempIndex = textInFile.IndexOf(fullString, EndStr + 1);
