@@ -210,15 +210,15 @@ namespace ServiceHelp
 				return linkIds;
 			foreach (XmlNode nd in iL)
 			{
-				string LinkId = ((XmlNode)nd.Attributes["Id"]).Value.ToString();
+				string LinkId = nd.Attributes["Id"].Value;
 				string linkid = null;
 				// Any id containing an 8 or a 9 loses its last character, for example "Sub18"
 				// becomes "Sub1". Two ids that trim to the same value make the Add below throw.
 				if(LinkId.LastIndexOf("8") != -1 || LinkId.LastIndexOf("9") != -1)
 					linkid = LinkId.Substring(0,LinkId.Length -1);
 				else
-					linkid = ((XmlNode)nd.Attributes["Id"]).Value.ToString();
-				string Url= ((XmlNode)nd.Attributes["Url"]).Value.ToString();
+					linkid = LinkId;
+				string Url= nd.Attributes["Url"].Value;
 				// Entries pointing at the shared "nothing more to add" page get no link.
 				if(!Url.Equals(CommonNotToAddSubPage))
 					linkIds.Add(linkid, Url);
@@ -237,8 +237,8 @@ namespace ServiceHelp
 			{
 				foreach (XmlNode nd in iL)
 				{
-					string id = ((XmlNode)nd.Attributes["Id"]).Value.ToString();
-					string val = ((XmlNode)nd.Attributes["Url"]).Value.ToString();
+					string id = nd.Attributes["Id"].Value;
+					string val = nd.Attributes["Url"].Value;
 					if(listOfLinkIds[i].Equals(id))
 					{
 						int index = 0;
