@@ -57,15 +57,15 @@ namespace ServiceHelp
 				string c = "\\help\\";
 				string helpDir = stringCorrection(args[2].Trim());
 				string [] adminMods = new string[] {"ispadmin","resadmin","siteadmin","useradmin"};
-				DirectoryInfo[] di = new DirectoryInfo[4];
+				DirectoryInfo[] di = new DirectoryInfo[adminMods.Length];
 				DirectoryInfo dirinfo = new DirectoryInfo(helpDir+c);
 				string pagePath = "\\Services\\"+stringCorrection(args[0].Trim())+"\\"+stringCorrection(args[1].Trim());
-				string[] dpath = new string[4];
-				string[] lpath = new string[4];
+				string[] dpath = new string[adminMods.Length];
+				string[] lpath = new string[adminMods.Length];
 				string XCond = stringCorrection(args[3].Trim());
 				try
 				{
-					for(int i=0;i<4;i++)
+					for(int i=0;i<adminMods.Length;i++)
 					{
 						if(Directory.Exists(dirinfo+adminMods[i]+pagePath))
 						{
