@@ -54,11 +54,11 @@ namespace ServiceHelp
 					showUseCommand();
 					return;
 				}
-				string c = "\\help\\";
+				string helpFolder = "\\help\\";
 				string helpDir = stringCorrection(args[2].Trim());
 				string [] adminMods = new string[] {"ispadmin","resadmin","siteadmin","useradmin"};
 				DirectoryInfo[] di = new DirectoryInfo[adminMods.Length];
-				DirectoryInfo dirinfo = new DirectoryInfo(helpDir+c);
+				DirectoryInfo dirinfo = new DirectoryInfo(helpDir+helpFolder);
 				string pagePath = "\\Services\\"+stringCorrection(args[0].Trim())+"\\"+stringCorrection(args[1].Trim());
 				string[] dpath = new string[adminMods.Length];
 				string[] lpath = new string[adminMods.Length];
